@@ -72,7 +72,7 @@ public class AudioManager : Singleton<AudioManager>
         Debug.LogWarning("No sound with name: " + _name + " found.");
     }
 
-    public void PlayMusic(string _name, float volume) {
+    public void PlayMusic(string _name, float volume = 1f) {
         if (_name == _currentSong) { return; }
 
         for (int i = 0; i < music.Length; i++) {

@@ -1,0 +1,5 @@
+public enum DitherType
+{
+    Image,
+    Outline
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Enemy : ScriptableObject
+{
+    public string Name;
+    public Sprite Icon;
+    public EnemyStats Stats;
+}

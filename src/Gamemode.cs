@@ -1,0 +1,8 @@
+public enum Gamemode
+{
+    Classic,
+    Fun,
+    Rush,
+    Nightmare,
+    Custom
+}

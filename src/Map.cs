@@ -1,0 +1,8 @@
+public enum Map
+{
+    PartyRoom,
+    Fright,
+    Bedroom,
+    Hallway,
+    Scooping
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Music
+{
+    public string name;
+    public AudioClip clip;
+}

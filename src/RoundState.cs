@@ -1,0 +1,6 @@
+public enum RoundState
+{
+    Starting,
+    PlayingRound,
+    RoundDone
+}

@@ -1,0 +1,7 @@
+public enum SkillProficiency
+{
+    Inaccessible,
+    Locked,
+    Basic,
+    Mastered
+}

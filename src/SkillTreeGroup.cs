@@ -1,0 +1,7 @@
+public enum SkillTreeGroup
+{
+    Survival,
+    Economy,
+    Firepower,
+    Party
+}

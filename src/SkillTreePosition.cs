@@ -1,0 +1,6 @@
+public enum SkillTreePosition
+{
+    First,
+    Second,
+    DIRECT
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The engine stand-in is static: one game at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A start of the game on its own save folder, played through the host's typed commands.</summary>
+public sealed class Play : IDisposable
+{
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "towerdefence-" + Guid.NewGuid().ToString("N"));
+
+    public Host Host { get; private set; }
+
+    public Play()
+    {
+        Host = new Host(Folder);
+    }
+
+    /// <summary>Runs command lines; returns all they printed.</summary>
+    public string Run(params string[] lines)
+    {
+        return string.Join("\n", lines.Select(Host.Run));
+    }
+
+    /// <summary>A second start of the program on the same save folder.</summary>
+    public void Restart()
+    {
+        Host = new Host(Folder);
+    }
+
+    public string ToMenu()
+    {
+        return Run("press Continue", "wait 1.2");
+    }
+
+    /// <summary>From the warning to a game of the mode on the map (both owned).</summary>
+    public string StartGame(string map = "PartyRoom", string mode = "Classic")
+    {
+        return ToMenu() + Run("press Play", "press Map." + map, "press Mode." + mode, "wait 1.2");
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+    }
+}
