@@ -22,6 +22,7 @@ public static class WarningScene
             SoundMix = new AudioMixerGroup { name = "Sound", audioMixer = mixer },
             MusicMix = new AudioMixerGroup { name = "Music", audioMixer = mixer }
         });
+        audio.transform.GetChild(0).GetComponent<AudioSource>().outputAudioMixerGroup = audio.MusicMix;
         foreach (SFX sfx in Get<SFX[]>(audio, "sfxs")) sfx.clip = Blank<AudioClip>(sfx.name);
         foreach (Music music in Get<Music[]>(audio, "music")) music.clip = Blank<AudioClip>(music.name);
 

@@ -158,6 +158,7 @@ public class TowerManager : MonoBehaviour
         var tower = Instantiate(towerButton.prefab);
         var towerComponent = tower.GetComponent<Tower>();
         _currentPlacingTower = towerComponent;
+        placingTower = true;
         tower.transform.SetParent(towerGroup);
         
         towerComponent.Init(waveManager, _enemyManager, this, _playerManager, _skillManager, _powerupManager);
