@@ -122,8 +122,6 @@ public static class ShortcutExtensions
 	public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		=> DOTween.Vector(target, duration, () => target.localScale, v => target.localScale = v, endValue);
 	public static Tweener DOScale(this Transform target, float endValue, float duration) => target.DOScale(Vector3.one * endValue, duration);
-	public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
-		=> DOTween.Vector(target, duration, () => target.position, v => target.position = v, endValue);
 	// Euler angles interpolated linearly, each start angle taken within 180 degrees of its end.
 	public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
 		=> DOTween.Vector(target, duration, () =>

@@ -45,7 +45,6 @@ namespace GameJolt.API
 
 		// Host side.
 		public void SignIn(string userName) => UserName = userName;
-		public void SignOut() => UserName = null;
 	}
 
 	public static class Scores

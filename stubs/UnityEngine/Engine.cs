@@ -32,7 +32,7 @@ public static class Engine
 		try
 		{
 			float dt = deltaTime * Time.timeScale, step = Time.fixedDeltaTime;
-			Time.s_Unscaled = deltaTime; Time.s_Delta = dt; Time.s_Time += dt; Time.s_Frame++;
+			Time.s_Delta = dt; Time.s_Time += dt; Time.s_Frame++;
 			RunStarts();
 			s_FixedAccum += dt;
 			for (int n = 0; step > 0 && s_FixedAccum >= step - 1e-6; n++)
@@ -86,7 +86,7 @@ public static class Engine
 		s_Objects.Clear(); s_Components.Clear(); s_Monos.Clear(); s_Colliders.Clear();
 		s_StartQueue.Clear(); s_PendingDestroy.Clear(); s_Coroutines.Clear();
 		DG.Tweening.DOTween.Clear(); Physics2D.Clear(); Input.Clear(); SceneManager.Clear(); PlayerPrefs.Invalidate();
-		Time.s_Time = Time.s_Delta = Time.s_Unscaled = Time.s_Frame = 0;
+		Time.s_Time = Time.s_Delta = Time.s_Frame = 0;
 		Time.timeScale = 1;
 		Application.isMobilePlatform = false;
 		s_Building = 0; s_FixedAccum = 0; s_InFrame = false;
@@ -374,14 +374,12 @@ public sealed class Coroutine : YieldInstruction
 public static class Time
 {
 	internal static double s_Time;
-	internal static float s_Delta, s_Unscaled;
+	internal static float s_Delta;
 	internal static int s_Frame;
 	static float s_Scale = 1;
 
 	public static float deltaTime => s_Delta;
-	public static float unscaledDeltaTime => s_Unscaled;
 	public static float time => (float)s_Time;
-	public static int frameCount => s_Frame;
 	public static float timeScale { get => s_Scale; set => s_Scale = Math.Max(0, value); }
 	public static float fixedDeltaTime { get; set; } = 0.02f;
 }
@@ -403,7 +401,6 @@ public static class Input
 	public static Vector3 mousePosition => s_Mouse;
 	public static bool GetMouseButtonDown(int button) => s_Buttons.Contains(button);
 	public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key) || (key >= KeyCode.Mouse0 && s_Buttons.Contains(key - KeyCode.Mouse0));
-	public static bool GetKey(KeyCode key) => GetKeyDown(key);
 
 	// Host side: a press is seen during the next frame only.
 	public static void SetMousePosition(Vector3 screen) => s_Mouse = screen;
@@ -461,10 +458,5 @@ public class Camera : Behaviour
 	{
 		var c = transform.position;
 		return new(c.x + (position.x - Screen.width / 2f) * Unit, c.y + (position.y - Screen.height / 2f) * Unit, c.z + position.z);
-	}
-	public Vector3 WorldToScreenPoint(Vector3 position)
-	{
-		var c = transform.position;
-		return new((position.x - c.x) / Unit + Screen.width / 2f, (position.y - c.y) / Unit + Screen.height / 2f, position.z - c.z);
 	}
 }

@@ -173,14 +173,12 @@ public static class Mathf
 	public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 	public static float Clamp01(float value) => Clamp(value, 0, 1);
 	public static int FloorToInt(float f) => (int)MathF.Floor(f);
-	public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
 	public static int RoundToInt(float f) => (int)MathF.Round(f);
 	public static float Log10(float f) => MathF.Log10(f);
 	public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 	public static float Sin(float f) => MathF.Sin(f);
 	public static float Cos(float f) => MathF.Cos(f);
 	public static float Sqrt(float f) => MathF.Sqrt(f);
-	public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), 1e-44f);
 	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 	public static float MoveTowards(float current, float target, float maxDelta)
 		=> MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
@@ -189,7 +187,6 @@ public static class Mathf
 public static class Random
 {
 	static System.Random s_Rng = new();
-	public static void InitState(int seed) => s_Rng = new System.Random(seed);   // host side: repeatable runs
 	public static float value => (float)s_Rng.NextDouble();
 	public static float Range(float min, float max) => min + (float)s_Rng.NextDouble() * (max - min);
 	public static int Range(int min, int max) => min == max ? min : min < max ? s_Rng.Next(min, max) : max + 1 + s_Rng.Next(min - max);
@@ -222,7 +219,6 @@ public struct LayerMask
 	public static implicit operator int(LayerMask mask) => mask.m_Mask;
 	public static implicit operator LayerMask(int intVal) => new() { m_Mask = intVal };
 	public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_Names, layerName);
-	public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] : "";
 	public static int GetMask(params string[] layerNames)
 	{
 		int mask = 0;

@@ -23,7 +23,6 @@ public class ObjectPool<T> where T : class
 	}
 
 	public int CountAll { get; private set; }
-	public int CountInactive => m_Inactive.Count;
 
 	public T Get()
 	{

@@ -115,13 +115,7 @@ public static class PlayerPrefs
 	static T Get<T>(string key, T defaultValue) { Load(); return s_Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue; }
 	static void Set(string key, object value) { Load(); s_Values[key] = value; Save(); }
 	public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-	public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue);
-	public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
 	public static void SetInt(string key, int value) => Set(key, value);
-	public static void SetFloat(string key, float value) => Set(key, value);
-	public static void SetString(string key, string value) => Set(key, value ?? "");
-	public static bool HasKey(string key) { Load(); return s_Values.ContainsKey(key); }
-	public static void DeleteKey(string key) { Load(); s_Values.Remove(key); Save(); }
 
 	// {"int": {...}, "float": {...}, "string": {...}}
 	public static void Save()

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<UnityAction> m_Calls = new();   // runtime listeners only
 		public void AddListener(UnityAction call) => m_Calls.Add(call);
-		public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
 		public void RemoveAllListeners() => m_Calls.Clear();
 		public void Invoke()
 		{
@@ -94,7 +93,6 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		[SerializeField] float m_MinValue, m_MaxValue = 1, m_Value;
-		public float minValue { get => m_MinValue; set { m_MinValue = value; this.value = m_Value; } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; this.value = m_Value; } }
 		public float value { get => m_Value; set => m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); }
 	}
