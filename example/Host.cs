@@ -91,7 +91,7 @@ public class Host
         return noted.Length > 0 ? result + "\n" + noted : result;
     }
 
-    public static void Frames(int count)
+    private static void Frames(int count)
     {
         for (int i = 0; i < count; i++) Engine.Frame(FrameTime);
     }
