@@ -107,17 +107,9 @@ public class CustomNightManager : MonoBehaviour
     /*
      * Edits of the stat fields, each for the selected enemy
      */
-    public void SetHealth(string value)
-    {
-        if (int.TryParse(value, out int health)) _selected.SetNewHealth(health);
-        ShowSelected();
-    }
+    public void SetHealth(string value) => Edit(value, _selected.SetNewHealth);
 
-    public void SetDamage(string value)
-    {
-        if (int.TryParse(value, out int damage)) _selected.SetNewDamage(damage);
-        ShowSelected();
-    }
+    public void SetDamage(string value) => Edit(value, _selected.SetNewDamage);
 
     public void SetSpeed(string value)
     {
@@ -125,15 +117,13 @@ public class CustomNightManager : MonoBehaviour
         ShowSelected();
     }
 
-    public void SetPoint(string value)
-    {
-        if (int.TryParse(value, out int point)) _selected.SetNewPoint(point);
-        ShowSelected();
-    }
+    public void SetPoint(string value) => Edit(value, _selected.SetNewPoint);
 
-    public void SetStart(string value)
+    public void SetStart(string value) => Edit(value, _selected.SetNewStart);
+
+    private void Edit(string value, Action<int> setStat)
     {
-        if (int.TryParse(value, out int start)) _selected.SetNewStart(start);
+        if (int.TryParse(value, out int number)) setStat(number);
         ShowSelected();
     }
 

@@ -90,7 +90,7 @@ internal static class Serial
 public static class PlayerPrefs
 {
 	static string s_Path;
-	static Dictionary<string, object> s_Values = new();
+	static Dictionary<string, int> s_Values = new();
 
 	internal static void Invalidate() => s_Path = null;
 
@@ -101,42 +101,18 @@ public static class PlayerPrefs
 		if (path == s_Path) return;
 		s_Path = path;
 		s_Values = new();
-		if (!File.Exists(path)) return;
-		try
-		{
-			using var doc = JsonDocument.Parse(File.ReadAllText(path));
-			foreach (var kind in doc.RootElement.EnumerateObject())
-				foreach (var p in kind.Value.EnumerateObject())
-					s_Values[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : kind.Name == "float" ? (float)p.Value.GetDouble() : p.Value.GetString();
-		}
+		try { if (File.Exists(path)) s_Values = JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(path)); }
 		catch (Exception e) { Debug.LogWarning("PlayerPrefs: cannot read " + path + ": " + e.Message); }
 	}
 
-	static T Get<T>(string key, T defaultValue) { Load(); return s_Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue; }
-	static void Set(string key, object value) { Load(); s_Values[key] = value; Save(); }
-	public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-	public static void SetInt(string key, int value) => Set(key, value);
+	public static int GetInt(string key, int defaultValue = 0) { Load(); return s_Values.TryGetValue(key, out var v) ? v : defaultValue; }
 
-	// {"int": {...}, "float": {...}, "string": {...}}
-	public static void Save()
+	// Written at once, so a later start on the same folder reads it back.
+	public static void SetInt(string key, int value)
 	{
 		Load();
-		using var stream = new MemoryStream();
-		using (var w = new Utf8JsonWriter(stream, new() { Indented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-		{
-			w.WriteStartObject();
-			foreach (var kind in new[] { "int", "float", "string" })
-			{
-				w.WriteStartObject(kind);
-				foreach (var p in s_Values)
-					if (p.Value is int i && kind == "int") w.WriteNumber(p.Key, i);
-					else if (p.Value is float f && kind == "float") w.WriteNumber(p.Key, f);
-					else if (p.Value is string s && kind == "string") w.WriteString(p.Key, s);
-				w.WriteEndObject();
-			}
-			w.WriteEndObject();
-		}
-		File.WriteAllBytes(s_Path, stream.ToArray());
+		s_Values[key] = value;
+		File.WriteAllText(s_Path, JsonSerializer.Serialize(s_Values, new JsonSerializerOptions { WriteIndented = true }));
 	}
 }
 
