@@ -93,6 +93,7 @@ public class AudioManager : Singleton<AudioManager>
         if (!musicPlayer.isPlaying) { return; }
 
         musicPlayer.Stop();
+        _currentSong = string.Empty;
     }
 
     public void FadeOutMusic(float duration) {

@@ -5,13 +5,13 @@ using Xunit;
 public class AfterGameTests
 {
     /// <summary>From the menu, a game of the mode on the Party Room, lost after the given seconds of play.</summary>
-    private static void Lose(Play play, string mode, float seconds = 9)
+    private static string Lose(Play play, string mode, float seconds = 9)
     {
-        play.Run("press Play", "press Map.PartyRoom", "press Mode." + mode);
-        if (mode == "Custom") play.Run("press CustomNight.Play");
-        play.Run("wait " + seconds);
+        string said = play.Run("press Play", "press Map.PartyRoom", "press Mode." + mode);
+        if (mode == "Custom") said += play.Run("press CustomNight.Play");
+        said += play.Run("wait " + seconds);
         Object.FindObjectOfType<PlayerManager>().SetHP(0);
-        play.Run("wait 1.5");
+        return said + play.Run("wait 1.5");
     }
 
     /// <summary>What the save holds, read from the live objects.</summary>
@@ -49,6 +49,10 @@ public class AfterGameTests
         play.Run("press Menu", "wait 1.2");
         Assert.Contains("scene Menu", play.Run("show"));
         Assert.Contains($"text \"{stats.RoundsSurvived}\"", play.Run("show Highscore.Classic"));
+
+        // After a game over, the music plays again in a game from the Menu, and in one from PlayAgain.
+        Assert.Contains("music: GameMusic", Lose(play, "Classic", 9.5f));
+        Assert.Contains("music: GameMusic", play.Run("wait 8", "press PlayAgain", "wait 9.5"));
     }
 
     [Fact]
