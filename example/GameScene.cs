@@ -145,10 +145,10 @@ public static class GameScene
         Go("Ghost", go.transform, typeof(SpriteRenderer));
         Go("ActionPoint", go.transform);
         T tower = Setup(go.AddComponent<T>(), fields);
-        foreach (TowerStats stats in tower.TowerStats)
+        for (int level = 0; level < tower.TowerStats.Length; level++)
         {
-            stats.Icon = Blank<Sprite>(stats.Name);
-            stats.Sprites = new[] { stats.Icon };
+            tower.TowerStats[level].Icon = Blank<Sprite>(tower.TowerStats[level].Name);
+            tower.TowerStats[level].Sprites = new[] { tower.TowerStats[level].Icon };
         }
         return go;
     }

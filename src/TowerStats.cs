@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class TowerStats
+public struct TowerStats
 {
     public string Name;
     public Sprite Icon;

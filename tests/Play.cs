@@ -18,10 +18,12 @@ public sealed class Play : IDisposable
         Host = new Host(Folder);
     }
 
-    /// <summary>Runs command lines; returns all they printed.</summary>
+    /// <summary>Runs command lines; returns all they printed. A test fails when the game logs an exception meanwhile.</summary>
     public string Run(params string[] lines)
     {
-        return string.Join("\n", lines.Select(Host.Run));
+        string said = string.Join("\n", lines.Select(Host.Run));
+        Assert.DoesNotContain("exception: ", said);
+        return said;
     }
 
     /// <summary>A second start of the program on the same save folder.</summary>
