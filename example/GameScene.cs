@@ -86,6 +86,7 @@ public static class GameScene
             TowerGrid = grid,
             UpgradesMenu = upgrades.gameObject,
             upgradeButton = Button("Upgrade", upgrades, towers.UpgradeTower),
+            _cancelButton = Ui<Button>("Cancel", null),
             tooltip,
             _bulletPrefab = Setup(bullet.AddComponent<Bullet>(), new { sprites = new[] { Blank<Sprite>("Bullet"), Blank<Sprite>("Wind") } }),
             _regHubHeart = Setup(Ui<Image>("RegHubHeart", null, false).gameObject.AddComponent<RegHubHeart>()),

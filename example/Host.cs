@@ -33,9 +33,11 @@ public class Host
         AudioSource.Played += source => Note($"{(source.name == "Music" ? "music" : "sound")}: {source.clip.name}");
     }
 
-    public Host(string saveFolder)
+    /// <param name="mobile">starts the game as a mobile platform (Application.isMobilePlatform)</param>
+    public Host(string saveFolder, bool mobile = false)
     {
         Engine.Reset();
+        Application.isMobilePlatform = mobile;
         Lines.Clear();
         Counts.Clear();
         Application.persistentDataPath = saveFolder;
@@ -209,7 +211,7 @@ public class Host
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>What an object shows: active, text, value, fill, colour, interactable, alpha, tower level.</summary>
+    /// <summary>What an object shows: active, text, value, fill, colour, interactable, alpha, tower level, and where not the default, position, rotation, scale, sprite and outline colour.</summary>
     private static string Show(string name)
     {
         GameObject go = Find(name);
@@ -230,6 +232,10 @@ public class Host
         Vector3 position = go.transform is RectTransform rect ? rect.anchoredPosition3D : go.transform.position;
         if (position != Vector3.zero) parts.Add($"position {position}");
         if (go.transform.eulerAngles.z != 0f) parts.Add($"rotation {go.transform.eulerAngles.z:0.#}");
+        if (go.transform.localScale != Vector3.one) parts.Add($"scale {go.transform.localScale}");
+        if (go.GetComponent<SpriteRenderer>() is SpriteRenderer sprite && sprite != null && sprite.color != Color.white) parts.Add($"colour {sprite.color}");
+        if (go.GetComponent<Outline>() is Outline outline && outline != null && outline.effectColor != new Color(0, 0, 0, 0.5f))
+            parts.Add($"outline {outline.effectColor}");
         return $"{name}: {string.Join(", ", parts)}";
     }
 

@@ -105,10 +105,9 @@ public class GameTests
         using Play game = Game("PartyRoom", "Classic", Shop(10, 11, 12));
         game.Run("press Tower.Fan", "mouse 0 4.5", "click", "wait 0.2");
         Fan fan = Live<Fan>();
-        SpriteRenderer ghost = fan.transform.GetChild(0).GetComponent<SpriteRenderer>();
-        Assert.True(ghost.color == Color.red && !fan.placed);
-        game.Run("mouse 2 -1");
-        Assert.Equal(Color.white, ghost.color);
+        Assert.False(fan.placed);
+        See(game, "colour RGBA(1.000, 0.000, 0.000, 1.000)", "show Fan (Clone)/Ghost");
+        Assert.DoesNotContain("colour", game.Run("mouse 2 -1", "show Fan (Clone)/Ghost"));
         See(game, "sound: PlaceTower", "click", "wait 0.2");
         See(game, "money $100", "mouse -2 4", "show");
         Assert.Equal(1, Stats().TowersPlaced);

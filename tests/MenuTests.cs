@@ -105,7 +105,7 @@ public class MenuTests
         Assert.Contains("sound: BuyTower", play.Run("key Alpha4"));
     }
 
-    /// <summary>Job 4: left click learns, right click refunds, the next tier opens, colours and text follow; mobile selects.</summary>
+    /// <summary>Job 4: left click learns, right click refunds, the next tier opens, colours and text follow.</summary>
     [Fact]
     public void SkillTreeLearnsUnlearnsAndOpensTheNextTier()
     {
@@ -129,13 +129,28 @@ public class MenuTests
         play.Run("hover Skill.5");
         Assert.Equal("SECOND LIFE", Text("SkillMenuManager._skillNameText"));
         Assert.Contains("Come back with 20 HP once.", Text("SkillMenuManager._skillDescText"));
+    }
 
-        Application.isMobilePlatform = true;
-        play.Run("press Skill.5", "press Learn");
-        Assert.Equal(SkillProficiency.Basic, Skill(5).Proficiency);
+    /// <summary>Jobs 4 and 10 on a mobile platform: a skill click selects and Learn/Forget act; a bought tower has the cancel button.</summary>
+    [Fact]
+    public void OnAMobilePlatformClicksSelectAndButtonsAct()
+    {
+        using Play play = new Play(mobile: true);
+        play.ToMenu();
+        SkillManager.Instance.LoadSkillPoints(1);
+        play.Run("press SkillsButton", "press Skill.0");
+        Assert.Equal(SkillProficiency.Locked, Skill(0).Proficiency);
+        Assert.Contains("sound: LearnSkill", play.Run("press Learn"));
+        Assert.Equal((SkillProficiency.Basic, 0), (Skill(0).Proficiency, SkillManager.Instance.SkillPoints));
         play.Run("press Forget");
-        Application.isMobilePlatform = false;
-        Assert.Equal(SkillProficiency.Locked, Skill(5).Proficiency);
+        Assert.Equal((SkillProficiency.Locked, 1), (Skill(0).Proficiency, SkillManager.Instance.SkillPoints));
+
+        play.Run("press Skills.Back", "press Play", "press Map.PartyRoom", "press Mode.Classic", "wait 1.2", "press Tower.Cupcake");
+        Assert.Contains("Cancel: active", play.Run("show Cancel"));
+        Assert.Contains("TowerGrid: inactive", play.Run("show TowerGrid"));
+        play.Run("press Cancel");
+        Assert.Contains("TowerGrid: active", play.Run("show TowerGrid"));
+        Assert.Contains("no object named 'Cupcake (Clone)'", play.Run("show Cupcake (Clone)"));
     }
 
     /// <summary>Job 5: selecting fills the fields, edits reach CustomData, reset and save; the next start's Custom game uses them.</summary>

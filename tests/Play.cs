@@ -13,9 +13,9 @@ public sealed class Play : IDisposable
 
     public Host Host { get; private set; }
 
-    public Play()
+    public Play(bool mobile = false)
     {
-        Host = new Host(Folder);
+        Host = new Host(Folder, mobile);
     }
 
     /// <summary>Runs command lines; returns all they printed. A test fails when the game logs an exception meanwhile.</summary>
