@@ -10,7 +10,7 @@ namespace DG.Tweening;
 
 public delegate void TweenCallback();
 
-public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, OutCirc, InCirc, InOutCirc, OutBack }
+public enum Ease { Linear, OutQuad, OutCirc }
 
 public class Tween
 {
@@ -99,18 +99,7 @@ public static class DOTween
 	static float Eval(Ease ease, float t) => ease switch
 	{
 		Ease.Linear => t,
-		Ease.InSine => 1 - MathF.Cos(t * MathF.PI / 2),
-		Ease.OutSine => MathF.Sin(t * MathF.PI / 2),
-		Ease.InOutSine => (1 - MathF.Cos(MathF.PI * t)) / 2,
-		Ease.InQuad => t * t,
-		Ease.InOutQuad => t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t),
-		Ease.InCubic => t * t * t,
-		Ease.OutCubic => 1 - (1 - t) * (1 - t) * (1 - t),
-		Ease.InOutCubic => t < 0.5f ? 4 * t * t * t : 1 - 4 * (1 - t) * (1 - t) * (1 - t),
-		Ease.InCirc => 1 - MathF.Sqrt(1 - t * t),
 		Ease.OutCirc => MathF.Sqrt(1 - (t - 1) * (t - 1)),
-		Ease.InOutCirc => t < 0.5f ? (1 - MathF.Sqrt(1 - 4 * t * t)) / 2 : (1 + MathF.Sqrt(1 - 4 * (1 - t) * (1 - t))) / 2,
-		Ease.OutBack => 1 + 2.70158f * (t - 1) * (t - 1) * (t - 1) + 1.70158f * (t - 1) * (t - 1),
 		_ => 1 - (1 - t) * (1 - t),   // OutQuad, DOTween's default
 	};
 }
@@ -121,7 +110,6 @@ public static class ShortcutExtensions
 
 	public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		=> DOTween.Vector(target, duration, () => target.localScale, v => target.localScale = v, endValue);
-	public static Tweener DOScale(this Transform target, float endValue, float duration) => target.DOScale(Vector3.one * endValue, duration);
 	// Euler angles interpolated linearly, each start angle taken within 180 degrees of its end.
 	public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
 		=> DOTween.Vector(target, duration, () =>

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		[SerializeField] float m_Volume = 1;
 		[field: SerializeField] public AudioClip clip { get; set; }
-		[field: SerializeField] public bool loop { get; set; }
 		[field: SerializeField] public AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public bool isPlaying { get; private set; }

@@ -386,10 +386,9 @@ public static class Time
 
 public enum KeyCode
 {
-	None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-	Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-	A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-	F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, Mouse0 = 323, Mouse1, Mouse2,
+	Tab = 9, Escape = 27, Space = 32,
+	Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7,
+	S = 115, F2 = 283,
 }
 
 public static class Input
@@ -400,7 +399,7 @@ public static class Input
 
 	public static Vector3 mousePosition => s_Mouse;
 	public static bool GetMouseButtonDown(int button) => s_Buttons.Contains(button);
-	public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key) || (key >= KeyCode.Mouse0 && s_Buttons.Contains(key - KeyCode.Mouse0));
+	public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key);
 
 	// Host side: a press is seen during the next frame only.
 	public static void SetMousePosition(Vector3 screen) => s_Mouse = screen;
@@ -448,11 +447,10 @@ public static class Screen
 
 public class Camera : Behaviour
 {
-	[field: SerializeField] public bool orthographic { get; set; } = true;
 	[field: SerializeField] public float orthographicSize { get; set; } = 5.4f;
 	public static Camera main => (Camera)Engine.Find(typeof(Camera), false).FirstOrDefault(c => ((Camera)c).CompareTag("MainCamera"));
 
-	// Orthographic mapping (also used when not orthographic): world units per pixel = 2 * size / height.
+	// Orthographic mapping: world units per pixel = 2 * size / height.
 	float Unit => 2 * orthographicSize / Screen.height;
 	public Vector3 ScreenToWorldPoint(Vector3 position)
 	{

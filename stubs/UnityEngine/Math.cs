@@ -11,21 +11,12 @@ public struct Vector2
 	public float x, y;
 	public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-	public static readonly Vector2 zero = new(0, 0), one = new(1, 1), up = new(0, 1), down = new(0, -1), left = new(-1, 0), right = new(1, 0);
+	public static readonly Vector2 zero = new(0, 0), one = new(1, 1);
 	public float sqrMagnitude => x * x + y * y;
 	public float magnitude => MathF.Sqrt(sqrMagnitude);
-	public Vector2 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 	public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-	public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-	public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta) => Vector3.MoveTowards(current, target, maxDistanceDelta);
 
-	public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
-	public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
-	public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 	public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
@@ -42,15 +33,12 @@ public struct Vector3
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	public Vector3(float x, float y) : this(x, y, 0) { }
 
-	public static readonly Vector3 zero = new(0, 0, 0), one = new(1, 1, 1), up = new(0, 1, 0), down = new(0, -1, 0),
-		left = new(-1, 0, 0), right = new(1, 0, 0), forward = new(0, 0, 1), back = new(0, 0, -1);
+	public static readonly Vector3 zero = new(0, 0, 0), one = new(1, 1, 1), up = new(0, 1, 0), right = new(1, 0, 0), forward = new(0, 0, 1);
 	public float sqrMagnitude => x * x + y * y + z * z;
 	public float magnitude => MathF.Sqrt(sqrMagnitude);
 	public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
 	public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-	public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 	public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
 	public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
 	{
 		var d = target - current;
@@ -61,7 +49,6 @@ public struct Vector3
 
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-	public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
 	public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
 	public static Vector3 operator *(float d, Vector3 a) => new(a.x * d, a.y * d, a.z * d);
 	public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
@@ -161,14 +148,9 @@ public struct Quaternion
 
 public static class Mathf
 {
-	public const float PI = MathF.PI, Deg2Rad = MathF.PI / 180f, Rad2Deg = 180f / MathF.PI, Infinity = float.PositiveInfinity;
+	public const float Deg2Rad = MathF.PI / 180f, Rad2Deg = 180f / MathF.PI;
 
 	public static float Abs(float f) => MathF.Abs(f);
-	public static int Abs(int i) => Math.Abs(i);
-	public static float Min(float a, float b) => a < b ? a : b;
-	public static int Min(int a, int b) => a < b ? a : b;
-	public static float Max(float a, float b) => a > b ? a : b;
-	public static int Max(int a, int b) => a > b ? a : b;
 	public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 	public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
 	public static float Clamp01(float value) => Clamp(value, 0, 1);
@@ -176,18 +158,11 @@ public static class Mathf
 	public static int RoundToInt(float f) => (int)MathF.Round(f);
 	public static float Log10(float f) => MathF.Log10(f);
 	public static float Atan2(float y, float x) => MathF.Atan2(y, x);
-	public static float Sin(float f) => MathF.Sin(f);
-	public static float Cos(float f) => MathF.Cos(f);
-	public static float Sqrt(float f) => MathF.Sqrt(f);
-	public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-	public static float MoveTowards(float current, float target, float maxDelta)
-		=> MathF.Abs(target - current) <= maxDelta ? target : current + MathF.Sign(target - current) * maxDelta;
 }
 
 public static class Random
 {
 	static System.Random s_Rng = new();
-	public static float value => (float)s_Rng.NextDouble();
 	public static float Range(float min, float max) => min + (float)s_Rng.NextDouble() * (max - min);
 	public static int Range(int min, int max) => min == max ? min : min < max ? s_Rng.Next(min, max) : max + 1 + s_Rng.Next(min - max);
 }
@@ -199,8 +174,7 @@ public struct Color
 	public Color(float r, float g, float b) : this(r, g, b, 1) { }
 	public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-	public static readonly Color white = new(1, 1, 1), black = new(0, 0, 0), red = new(1, 0, 0), green = new(0, 1, 0),
-		yellow = new(1, 0.92156863f, 0.015686275f), grey = new(0.5f, 0.5f, 0.5f), clear = new(0, 0, 0, 0);
+	public static readonly Color white = new(1, 1, 1), red = new(1, 0, 0), green = new(0, 1, 0);
 	public static bool operator ==(Color p, Color q)
 		=> (p.r - q.r) * (p.r - q.r) + (p.g - q.g) * (p.g - q.g) + (p.b - q.b) * (p.b - q.b) + (p.a - q.a) * (p.a - q.a) < 1e-10f;
 	public static bool operator !=(Color p, Color q) => !(p == q);

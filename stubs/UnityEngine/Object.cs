@@ -52,7 +52,6 @@ public sealed class GameObject : Object
 	internal Transform m_Transform;
 	internal bool m_Active = true, m_IsPrefab, m_DontDestroy;
 
-	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) : this(name, false) { }
 	public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
 	{

@@ -24,25 +24,6 @@ internal struct Shape
 		var (circ, box) = a.circle ? (a, b) : (b, a);
 		return (box.Near(circ.c) - circ.c).sqrMagnitude <= circ.r * circ.r;
 	}
-	// Distance from o along the unit direction d to the shape, or -1.
-	public float Ray(Vector2 o, Vector2 d)
-	{
-		if (circle)
-		{
-			var m = o - c;
-			float b = Vector2.Dot(m, d), k = m.sqrMagnitude - r * r, disc = b * b - k;
-			return (k > 0 && b > 0) || disc < 0 ? -1 : Math.Max(0, -b - MathF.Sqrt(disc));
-		}
-		float tmin = 0, tmax = float.MaxValue;
-		for (int i = 0; i < 2; i++)
-		{
-			float oi = i == 0 ? o.x : o.y, di = i == 0 ? d.x : d.y, lo = (i == 0 ? c.x - h.x : c.y - h.y) - oi, hi = (i == 0 ? c.x + h.x : c.y + h.y) - oi;
-			if (Math.Abs(di) < 1e-8f) { if (lo > 0 || hi < 0) return -1; continue; }
-			tmin = Math.Max(tmin, Math.Min(lo / di, hi / di));
-			tmax = Math.Min(tmax, Math.Max(lo / di, hi / di));
-		}
-		return tmin <= tmax ? tmin : -1;
-	}
 }
 
 public abstract class Collider2D : Behaviour
@@ -80,9 +61,6 @@ public sealed class BoxCollider2D : Collider2D
 public struct RaycastHit2D
 {
 	public Collider2D collider { get; internal set; }
-	public Vector2 point { get; internal set; }
-	public float distance { get; internal set; }
-	public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 }
 
 public static class Physics2D
@@ -110,16 +88,9 @@ public static class Physics2D
 		return Live().Where(c => InMask(c, layerMask) && Shape.Overlap(probe, c.WorldShape())).ToArray();
 	}
 
-	// Zero direction: the collider containing origin; otherwise the first one along the ray.
+	// Every caller passes a zero direction: the collider containing origin.
 	public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-	{
-		var candidates = Live().Where(c => c.m_GameObject.layer != 2);
-		if (direction.sqrMagnitude < 1e-12f)
-			return PointQuery(origin, candidates) is Collider2D hit ? new() { collider = hit, point = origin } : default;
-		var d = direction.normalized;
-		var best = candidates.Select(c => (c, t: c.WorldShape().Ray(origin, d))).Where(x => x.t >= 0).OrderBy(x => x.t).FirstOrDefault();
-		return best.c is null ? default : new() { collider = best.c, point = origin + d * best.t, distance = best.t };
-	}
+		=> PointQuery(origin, Live().Where(c => c.m_GameObject.layer != 2)) is Collider2D hit ? new() { collider = hit } : default;
 
 	// Nearest the camera (smallest z) first, ties to the most recently enabled.
 	static Collider2D PointQuery(Vector2 p, IEnumerable<Collider2D> candidates)

@@ -22,17 +22,15 @@ public class ObjectPool<T> where T : class
 		m_Inactive = new Stack<T>(defaultCapacity);
 	}
 
-	public int CountAll { get; private set; }
-
 	public T Get()
 	{
 		T item = null;
 		while (item == null && m_Inactive.Count > 0)
 		{
 			item = m_Inactive.Pop();
-			if (item is Object o && o == null) { item = null; CountAll--; }
+			if (item is Object o && o == null) item = null;
 		}
-		if (item == null) { item = m_Create(); CountAll++; }
+		if (item == null) item = m_Create();
 		m_OnGet?.Invoke(item);
 		return item;
 	}
@@ -43,6 +41,6 @@ public class ObjectPool<T> where T : class
 			throw new InvalidOperationException("Trying to release an object that has already been released to the pool.");
 		m_OnRelease?.Invoke(element);
 		if (m_Inactive.Count < m_MaxSize) m_Inactive.Push(element);
-		else { CountAll--; m_OnDestroy?.Invoke(element); }
+		else m_OnDestroy?.Invoke(element);
 	}
 }

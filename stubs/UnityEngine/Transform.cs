@@ -27,8 +27,6 @@ public class Transform : Component, IEnumerable
 	}
 	public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 	public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
-	public Vector3 up => rotation * Vector3.up;
-	public Vector3 right => rotation * Vector3.right;
 	public void Translate(Vector3 translation) => position += rotation * translation;
 
 	// A point from this transform's space to the world, and back.
