@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -38,14 +37,6 @@ public class GameTests
 
     private static PlayerManager Player() => Live<PlayerManager>();
 
-    private static void Until(Play play, Func<bool> condition, float seconds = 60)
-    {
-        for (float t = 0; t < seconds && !condition(); t += 0.1f) play.Run("wait 0.1");
-        Assert.True(condition());
-    }
-
-    private static void Until(Play play, string shown, float seconds = 60) => Until(play, () => play.Run("show").Contains(shown), seconds);
-
     private static bool OnPath(EnemyLogic enemy)
     {
         Vector2 at = enemy.transform.position;
@@ -67,25 +58,26 @@ public class GameTests
             See(play, "text \"Game Start!\"", "wait 1.5", "show WaveManager.flashingText");
             See(play, "text \"5\"", "show EnemyManager._enemyLeftText");
             play.Run("wait 4");
+            Assert.NotEmpty(Enemies());
             Assert.All(Enemies(), e => Assert.True(OnPath(e)));
 
-            Until(play, () => Stats().DamageTaken > 0);
+            play.Until(() => Stats().DamageTaken > 0);
             See(play, $"text \"{100 - Stats().DamageTaken}\"", "show PlayerManager.hpText");
             See(play, $"value {100 - Stats().DamageTaken}/150", "show PlayerManager.UIPlayerHP");
             See(play, "text \"4\"", "show EnemyManager._enemyLeftText");
-            Until(play, "(RoundDone)");
+            play.Until("(RoundDone)");
             See(play, "Round Complete!", "show WaveManager.flashingText");
             See(play, "text \"10\"", "wait 6.9", "show EnemyManager._enemyLeftText");
         }
 
         using (Play play = Game("Fright", "Rush", Shop(1, 6)))
         {
-            Until(play, "Rush on Fright | money $300 | HP 100 | round 1");
+            play.Until("Rush on Fright | money $300 | HP 100 | round 1");
             Assert.Equal(new Vector3(-9, -3, 1), Live<EnemyManager>().StartingPathNodes[0].transform.position);
             See(play, "round 1", "wait 14.7", "show");
             Assert.True(Spawned() > 10);
             See(play, "round 2 (PlayingRound)", "wait 0.5", "show");
-            Until(play, "scene GameOver");
+            play.Until("scene GameOver");
         }
     }
 
@@ -126,20 +118,20 @@ public class GameTests
         Place(game, "RegHub", "5 3");
         See(game, "sound: RegHub", "mouse -2 4", "wait 4");
         See(game, "money $0 | HP 105 | round 1", "show");
-        Until(game, () => Player().money > 0);
+        game.Until(() => Player().money > 0);
         Assert.Equal(20, Player().money);
         Assert.Equal(10, Time.time - placed, 0.3);
 
-        Until(game, () => Enemies().Any(e => e.inFlashlight && e.transform.position.y > 0));
+        game.Until(() => Enemies().Any(e => e.inFlashlight && e.transform.position.y > 0));
         EnemyLogic lit = Enemies().First(e => e.inFlashlight && e.transform.position.y > 0);
         foreach (float speed in new[] { 0.7f, 1f })
         {
             Vector3 from = lit.transform.position;
             game.Run("wait 0.5");
             Assert.Equal(speed * lit.BaseData.Stats.Speed * 0.5f, Vector3.Distance(from, lit.transform.position), 0.05);
-            Until(game, () => lit.transform.position.x > -2);
+            game.Until(() => lit.transform.position.x > -2);
         }
-        Until(game, () => fan == null);
+        game.Until(() => fan == null);
     }
 
     /// <summary>Job 11: upgrade menu, quick upgrades and sales.</summary>
@@ -176,11 +168,11 @@ public class GameTests
         Assert.False(powerups.Shield.IsActive);
 
         Player().SetGodMode(true);
-        Until(play, () => Host.Find("Pickup (Clone)") != null);
+        play.Until(() => Host.Find("Pickup (Clone)") != null);
         float first = Time.time;
         play.Run("wait 2.6");
         Assert.Null(Host.Find("Pickup (Clone)"));
-        Until(play, () => Host.Find("Pickup (Clone)") != null);
+        play.Until(() => Host.Find("Pickup (Clone)") != null);
         Assert.Equal(42, Time.time - first, 0.15);
         Transform pickup = Host.Find("Pickup (Clone)").transform;
         PowerupHandler handler = new[] { powerups.DoublePoints, powerups.InstaKill, powerups.Shield }
@@ -219,12 +211,12 @@ public class GameTests
         Assert.Single(Object.FindObjectsOfType<PartyHats>());
         Assert.Contains("Remaining: 7", tooltip.text);
 
-        Until(play, () => hat.Health < 5);
+        play.Until(() => hat.Health < 5);
         EnemyLogic hit = Enemies().Single(e => Health(e) < e.BaseData.Stats.Health);
         Assert.Equal(hit.BaseData.Stats.Health - 4, Health(hit));
         play.Run("mouse -4 1", "click 1");
         Assert.True(hat != null && tooltip.text.Contains("Remaining: 7"));
-        Until(play, () => hat == null);
+        play.Until(() => hat == null);
     }
 
     /// <summary>Job 14: skills learned in the menu, in play.</summary>
@@ -237,20 +229,20 @@ public class GameTests
         See(play, "active, value 3/3", "show PlayerManager._UIArmorBar");
         Place(play, "RegHub", "-4 0");
 
-        Until(play, () => Enemies().Any());
+        play.Until(() => Enemies().Any());
         EnemyLogic first = Enemies().Single();
         play.Run("wait 0.5");
         play.Run($"mouse {first.transform.position.x} {first.transform.position.y}", "click");
         Assert.Equal(first.BaseData.Stats.Health - 1, Health(first));
-        Until(play, () => first.transform.position.y < 0);
+        play.Until(() => first.transform.position.y < 0);
         Assert.Equal(first.BaseData.Stats.Health - 3, Health(first));
 
         int money = player.money;
-        Until(play, "(RoundDone)");
+        play.Until("(RoundDone)");
         Assert.Equal(money + money / 10, player.money);
         Assert.InRange(Stats().DamageTaken, 16, 20);
 
-        Until(play, () => Spawned() == 1);
+        play.Until(() => Spawned() == 1);
         Build.Set(Live<EnemyManager>(), "_spawnOplFreddy", true);
         play.Run("wait 1");
         Assert.Equal(1, Spawned());
@@ -260,6 +252,31 @@ public class GameTests
         See(play, "money $99999999", "wait 3.5", "show");
         play.Run("wait 0.3");
         Assert.Equal(money, player.money);
+    }
+
+    /// <summary>Job 14: Sloppy Thief (0) spares some table hits, Lethal Pistol (11) doubles some hits; both mastered.</summary>
+    [Fact]
+    public void DodgeSparesSomeTableHitsAndCritsDoubleSomeHits()
+    {
+        using Play play = Game("PartyRoom", "Classic", Skills(0, 0, 11, 11));
+        EnemyManager manager = Live<EnemyManager>();
+        int kills = 0;
+        EnemyLogic Walk(EnemyLogic enemy)
+        {
+            enemy.Init((e, table) => kills++, Player(), Live<PowerupManager>(), SkillManager.Instance, manager, manager.StartingPathNodes,
+                EnemyDataHolder.Instance.Enemies[0], new EnemyStats { Health = 2, Damage = 1, Speed = 20 }, Map.PartyRoom);
+            return enemy;
+        }
+
+        for (int i = 0; i < 40; i++) Walk(manager.EnemyPool.Get());
+        play.Run("wait 3");
+        Assert.Equal(40, kills);
+        Assert.InRange(Stats().DamageTaken, 1, 39);
+
+        kills = 0;
+        EnemyLogic target = manager.EnemyPool.Get();
+        for (int i = 0; i < 300; i++) Walk(target).TakeDamage(1);
+        Assert.InRange(kills, 1, 299);
     }
 
     /// <summary>Job 15: pause and speed.</summary>
@@ -385,11 +402,11 @@ public class GameTests
         using Play play = Game("PartyRoom", "Classic");
         Live<WaveManager>().SetRound(4);
         Player().SetGodMode(true);
-        Until(play, "round 5 (PlayingRound)");
+        play.Until("round 5 (PlayingRound)");
         See(play, "text \"25\"", "show EnemyManager._enemyLeftText");
         Assert.Equal(new[] { "Freddy", "Bonnie", "Chica", "Foxy" },
             Build.Get<List<Enemy>>(Live<EnemyManager>(), "_spawnableEnemies").Select(e => e.name));
-        Until(play, () => Spawned() == 25);
+        play.Until(() => Spawned() == 25);
         play.Run("wait 3");
         Assert.Equal(25, Enemies().Length + GameManager.Instance.LastAmountEnemiesKilled);
     }
@@ -409,9 +426,9 @@ public class GameTests
         See(play, "| HP 20 ", "show");
 
         player.SetGodMode(true);
-        Until(play, "round 7 (PlayingRound)", 400);
+        play.Until("round 7 (PlayingRound)", 400);
         See(play, "value 0/6", "show PlayerManager._UIArmorBar");
-        Until(play, "round 8 (PlayingRound)");
+        play.Until("round 8 (PlayingRound)");
         See(play, "value 6/6", "wait 0.5", "show PlayerManager._UIArmorBar");
 
         player.SetGodMode(false);

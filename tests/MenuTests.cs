@@ -21,13 +21,6 @@ public class MenuTests
     private static void Own(params int[] items) =>
         ShopManager.Instance.LoadPurchases(Enumerable.Range(0, 13).Select(i => i == 0 || items.Contains(i)).ToArray());
 
-    /// <summary>Plays until the condition holds (at most the given seconds).</summary>
-    private static void Until(Play play, System.Func<bool> condition, float seconds = 20)
-    {
-        for (float t = 0; t < seconds && !condition(); t += 0.1f) play.Run("wait 0.1");
-        Assert.True(condition());
-    }
-
     private static EnemyStats Custom(string enemy) => EnemyDataHolder.Instance.CustomData.Single(kv => kv.Key.Name == enemy).Value;
 
     /// <summary>Job 1: the warning opens on each start until DontShowAgain; then starts go straight to the Menu.</summary>
@@ -73,7 +66,7 @@ public class MenuTests
         play.Run("press CustomNight.Back", "press Mode.Rush", "wait 1.2");
         Assert.Contains("scene Game | Rush on Fright", play.Run("show"));
         EnemyManager enemies = Object.FindObjectOfType<EnemyManager>();
-        Until(play, () => enemies.Enemies.Count >= 2);
+        play.Until(() => enemies.Enemies.Count >= 2);
         Assert.All(enemies.Enemies, e => Assert.Equal(e.BaseData.Stats.Health, Build.Get<int>(e, "_health")));
     }
 
@@ -187,7 +180,7 @@ public class MenuTests
 
         play.Run("press CustomNight.Play", "wait 1.2");
         EnemyManager enemies = Object.FindObjectOfType<EnemyManager>();
-        Until(play, () => enemies.Enemies.Count >= 2);
+        play.Until(() => enemies.Enemies.Count >= 2);
         Assert.All(enemies.Enemies, e => Assert.Equal(("Foxy", 9), (e.BaseData.Name, Build.Get<int>(e, "_health"))));
     }
 
@@ -277,7 +270,7 @@ public class MenuTests
         Own(12);
         play.Run("press Play", "press Map.PartyRoom", "press Mode.Classic", "wait 1.2", "key Alpha7", "mouse -2 0", "click");
         GameObject heart = Find("RegHubHeart");
-        Until(play, () => heart.activeSelf, 8);
+        play.Until(() => heart.activeSelf, 8);
         play.Run("wait 0.2");
         Assert.True(heart.transform.localScale.x > 1.2f && heart.GetComponent<Image>().color.a < 0.8f);
         play.Run("wait 1");

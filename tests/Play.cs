@@ -26,6 +26,16 @@ public sealed class Play : IDisposable
         return said;
     }
 
+    /// <summary>Plays until the condition holds (at most the given seconds).</summary>
+    public void Until(Func<bool> condition, float seconds = 60)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 0.1f) Run("wait 0.1");
+        Assert.True(condition());
+    }
+
+    /// <summary>Plays until the status (`show`) holds the text.</summary>
+    public void Until(string shown, float seconds = 60) => Until(() => Run("show").Contains(shown), seconds);
+
     /// <summary>A second start of the program on the same save folder.</summary>
     public void Restart()
     {
