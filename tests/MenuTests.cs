@@ -66,7 +66,7 @@ public class MenuTests
         play.Run("press CustomNight.Back", "press Mode.Rush", "wait 1.2");
         Assert.Contains("scene Game | Rush on Fright", play.Run("show"));
         EnemyManager enemies = Object.FindObjectOfType<EnemyManager>();
-        play.Until(() => enemies.Enemies.Count >= 2);
+        play.Until(() => enemies.Enemies.Count >= 2, 20);
         Assert.All(enemies.Enemies, e => Assert.Equal(e.BaseData.Stats.Health, Build.Get<int>(e, "_health")));
     }
 
@@ -180,7 +180,7 @@ public class MenuTests
 
         play.Run("press CustomNight.Play", "wait 1.2");
         EnemyManager enemies = Object.FindObjectOfType<EnemyManager>();
-        play.Until(() => enemies.Enemies.Count >= 2);
+        play.Until(() => enemies.Enemies.Count >= 2, 20);
         Assert.All(enemies.Enemies, e => Assert.Equal(("Foxy", 9), (e.BaseData.Name, Build.Get<int>(e, "_health"))));
     }
 
