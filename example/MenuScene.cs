@@ -83,6 +83,7 @@ public static class MenuScene
         {
             _profilePrefab = Setup(profile.AddComponent<CustomNightEnemyProfile>()),
             _profileHolder = Ui<RectTransform>("CustomNight.Profiles", customNight.transform),
+            _nameText = Ui<TextMeshProUGUI>("CustomNight.Name", customNight.transform),
             _healthField = Ui<TextMeshProUGUI>("CustomNight.Health", customNight.transform),
             _damageField = Ui<TextMeshProUGUI>("CustomNight.Damage", customNight.transform),
             _speedField = Ui<TextMeshProUGUI>("CustomNight.Speed", customNight.transform),

@@ -93,7 +93,10 @@ public class EnemyManager : MonoBehaviour
         void SpawnNormal()
         {
             if (_spawnableEnemies.Count <= 0)
+            {
+                EnemyPool.Release(enemy);
                 return;
+            }
 
             _enemiesSpawned += 1;
             _enemies.Add(enemy);

@@ -69,7 +69,8 @@ public class PartyHats : MonoBehaviour
             {
                 yield return _placeDelay;
 
-                _collider.IsTouching(_towerManager.NoPlacementZone);
+                if (_collider.IsTouching(_towerManager.NoPlacementZone))
+                    continue;
                 _partyHatsHolder.Place(this);
                 _ghost.enabled = false;
                 _placed = true;

@@ -285,6 +285,7 @@ public class TowerManager : MonoBehaviour
         {
             MaxUpgradeIcon.sprite = tower.TowerStats[tower.CurrentTowerLevel].Icon;
             UpgradeMenuMax.SetActive(true);
+            return;
         }
         
         UpgradeMenuNormal.SetActive(true);

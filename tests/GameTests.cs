@@ -146,6 +146,7 @@ public class GameTests
         play.Run("press Upgrade", "press Upgrade", "press Upgrade", "press Upgrade");
         See(play, "level 3", "show Cupcake (Clone)");
         See(play, "UpgradeMenuMax: active", "show TowerManager.UpgradeMenuMax");
+        See(play, "UpgradeMenuNormal: inactive", "press CloseUpgrades", "click", "show TowerManager.UpgradeMenuNormal");
         See(play, "money $1463", "press Sell", "show");
 
         Place(play, "Cake", "-3 2");

@@ -157,7 +157,7 @@ public class MenuTests
         Assert.Equal(5, EnemyDataHolder.Instance.CustomData.Count);
 
         play.Run("press CustomNight.Profiles/3");
-        Assert.Equal("Foxy", Text("CustomNight._nameText"));
+        Assert.Equal("Foxy", Text("CustomNight.Name"));
         Assert.Equal("5", Text("CustomNight.Start"));
         play.Run("call CustomNightManager.SetStart 1", "call CustomNightManager.SetDamage 50", "call CustomNightManager.SetHealth 9",
             "call CustomNightManager.SetHealth x");
@@ -182,6 +182,20 @@ public class MenuTests
         EnemyManager enemies = Object.FindObjectOfType<EnemyManager>();
         play.Until(() => enemies.Enemies.Count >= 2, 20);
         Assert.All(enemies.Enemies, e => Assert.Equal(("Foxy", 9), (e.BaseData.Name, Build.Get<int>(e, "_health"))));
+    }
+
+    /// <summary>Job 5: a custom round before every enemy's starting round leaves no enemy out.</summary>
+    [Fact]
+    public void CustomRoundBeforeEveryStartingRoundSpawnsNoEnemy()
+    {
+        using Play play = new Play();
+        play.ToMenu();
+        Own(8);
+        play.Run("press Play", "press Map.PartyRoom", "press Mode.Custom");
+        for (int profile = 0; profile < 5; profile++)
+            play.Run($"press CustomNight.Profiles/{profile}", "call CustomNightManager.SetStart 2");
+        play.Run("press CustomNight.Play", "wait 12");
+        Assert.Contains("Enemy (Clone): inactive", play.Run("show Enemy (Clone)"));
     }
 
     /// <summary>Job 6: the home screen shows each mode's high score, the level and XP bar, and the FazCoins.</summary>
