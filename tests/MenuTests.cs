@@ -21,6 +21,13 @@ public class MenuTests
     private static void Own(params int[] items) =>
         ShopManager.Instance.LoadPurchases(Enumerable.Range(0, 13).Select(i => i == 0 || items.Contains(i)).ToArray());
 
+    private static void ToCustomNight(Play play)
+    {
+        play.ToMenu();
+        Own(8);
+        play.Run("press Play", "press Map.PartyRoom", "press Mode.Custom");
+    }
+
     private static EnemyStats Custom(string enemy) => EnemyDataHolder.Instance.CustomData.Single(kv => kv.Key.Name == enemy).Value;
 
     /// <summary>Job 1: the warning opens on each start until DontShowAgain; then starts go straight to the Menu.</summary>
@@ -151,9 +158,7 @@ public class MenuTests
     public void CustomNightStatsAreSavedAndPlayedInACustomGame()
     {
         using Play play = new Play();
-        play.ToMenu();
-        Own(8);
-        play.Run("press Play", "press Map.PartyRoom", "press Mode.Custom");
+        ToCustomNight(play);
         Assert.Equal(5, EnemyDataHolder.Instance.CustomData.Count);
 
         play.Run("press CustomNight.Profiles/3");
@@ -172,9 +177,8 @@ public class MenuTests
         Assert.Equal("1", Text("CustomNight.Start"));
 
         play.Restart();
-        play.ToMenu();
-        Own(8);
-        play.Run("press Play", "press Map.PartyRoom", "press Mode.Custom", "press CustomNight.Profiles/3");
+        ToCustomNight(play);
+        play.Run("press CustomNight.Profiles/3");
         Assert.Equal("50", Text("CustomNight.Damage"));
         Assert.Equal(9, Custom("Bonnie").StartingRound);
 
@@ -189,9 +193,7 @@ public class MenuTests
     public void CustomRoundBeforeEveryStartingRoundSpawnsNoEnemy()
     {
         using Play play = new Play();
-        play.ToMenu();
-        Own(8);
-        play.Run("press Play", "press Map.PartyRoom", "press Mode.Custom");
+        ToCustomNight(play);
         for (int profile = 0; profile < 5; profile++)
             play.Run($"press CustomNight.Profiles/{profile}", "call CustomNightManager.SetStart 2");
         play.Run("press CustomNight.Play", "wait 12");
