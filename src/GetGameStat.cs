@@ -18,38 +18,25 @@ public class GetGameStat : MonoBehaviour
 
 	private void Awake()
 	{
-		GameStats gameStats;
 		switch (_type)
 		{
 		case GameStatType.RoundsSurvived:
-			TextMeshProUGUI component = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component.SetText($"{gameStats.RoundsSurvived}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.RoundsSurvived}");
 			break;
 		case GameStatType.EnemiesKilled:
-			TextMeshProUGUI component2 = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component2.SetText($"{gameStats.EnemiesKilled}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.EnemiesKilled}");
 			break;
 		case GameStatType.DamageTaken:
-			TextMeshProUGUI component3 = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component3.SetText($"{gameStats.DamageTaken}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.DamageTaken}");
 			break;
 		case GameStatType.TowersPlaced:
-			TextMeshProUGUI component4 = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component4.SetText($"{gameStats.TowersPlaced}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.TowersPlaced}");
 			break;
 		case GameStatType.TowersSold:
-			TextMeshProUGUI component5 = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component5.SetText($"{gameStats.TowersSold}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.TowersSold}");
 			break;
 		case GameStatType.PowerupsUsed:
-			TextMeshProUGUI component6 = GetComponent<TextMeshProUGUI>();
-			gameStats = Singleton<GameManager>.Instance.GameStats;
-			component6.SetText($"{gameStats.PowerupsUsed}");
+			GetComponent<TextMeshProUGUI>().SetText($"{Singleton<GameManager>.Instance.GameStats.PowerupsUsed}");
 			break;
 		}
 	}

@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class Tab : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPointerEnterHandler, IPointerExitHandler
+public class Tab : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
 {
 	[SerializeField]
 	private TabMaster master;
@@ -27,8 +27,7 @@ public class Tab : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPo
 
 	public void OnPointerClick(PointerEventData eventData)
 	{
-		Tab[] tabs = master.tabs;
-		foreach (Tab tab in tabs)
+		foreach (Tab tab in master.tabs)
 		{
 			tab.Deselect();
 		}
@@ -38,7 +37,7 @@ public class Tab : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPo
 
 	public void OnPointerEnter(PointerEventData eventData)
 	{
-		if (!(image.color == master.colors.selectedColor))
+		if (image.color != master.colors.selectedColor)
 		{
 			image.color = master.colors.highlightedColor;
 		}
@@ -46,7 +45,7 @@ public class Tab : MonoBehaviour, IPointerClickHandler, IEventSystemHandler, IPo
 
 	public void OnPointerExit(PointerEventData eventData)
 	{
-		if (!(image.color == master.colors.selectedColor))
+		if (image.color != master.colors.selectedColor)
 		{
 			image.color = master.colors.normalColor;
 		}
