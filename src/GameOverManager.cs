@@ -38,7 +38,7 @@ public class GameOverManager : MonoBehaviour
 	private GameManager gameManager;
 	private ShopManager _shopManager;
 	private Settings settings;
-	private AudioManager am;
+	private AudioManager _audioManager;
 
 	private bool _skippedTween;
 
@@ -59,7 +59,7 @@ public class GameOverManager : MonoBehaviour
 		_buttonRect.DOAnchorPosY(-40, 0);
 		gameManager = Singleton<GameManager>.Instance;
 		settings = Singleton<Settings>.Instance;
-		am = Singleton<AudioManager>.Instance;
+		_audioManager = Singleton<AudioManager>.Instance;
 		_shopManager = Singleton<ShopManager>.Instance;
 		if (gameManager.Gamemode != Gamemode.Custom)
 		{
@@ -67,11 +67,11 @@ public class GameOverManager : MonoBehaviour
 		}
 		else
 		{
-			_fazCoinsAmounText.SetText($"NONE");
+			_fazCoinsAmounText.SetText("NONE");
 		}
 		_levelAmountText.SetText($"{LevelManager.PlayerLevel}");
-		am.StopMusic("GameMusic");
-		am.PlaySFX("GameOver");
+		_audioManager.StopMusic("GameMusic");
+		_audioManager.PlaySFX("GameOver");
 		_levelSlider.fillAmount = 0;
 		CheckForHighscore();
 		_redOverlay.DOFade(0, 0.6f).SetDelay(0.25f).OnComplete(PlayTween);
@@ -79,7 +79,7 @@ public class GameOverManager : MonoBehaviour
 
 	private void Update()
 	{
-		if (!_skippedTween && !(_levelUI.alpha <= 0.1f) && Input.GetMouseButtonDown(0))
+		if (!_skippedTween && _levelUI.alpha > 0.1f && Input.GetMouseButtonDown(0))
 		{
 			Skip();
 		}
@@ -90,7 +90,7 @@ public class GameOverManager : MonoBehaviour
 		_skippedTween = true;
 		_levelUI.alpha = 1;
 		DOTween.KillAll();
-		_levelUpTrail.gameObject.SetActive(value: false);
+		_levelUpTrail.gameObject.SetActive(false);
 		_levelSlider.DOFillAmount(LevelManager.PlayerXP / LevelManager.XPToNextLevel, 0f);
 		_levelAmountText.SetText($"{LevelManager.PlayerLevel}");
 		CompleteLevelTween();
@@ -104,28 +104,28 @@ public class GameOverManager : MonoBehaviour
 			if (gameManager.GameStats.RoundsSurvived > gameManager.ClassicHighScore)
 			{
 				gameManager.ClassicHighScore = gameManager.GameStats.RoundsSurvived;
-				newHStext.gameObject.SetActive(value: true);
+				newHStext.gameObject.SetActive(true);
 			}
 			break;
 		case Gamemode.Fun:
 			if (gameManager.GameStats.RoundsSurvived > gameManager.FunHighScore)
 			{
 				gameManager.FunHighScore = gameManager.GameStats.RoundsSurvived;
-				newHStext.gameObject.SetActive(value: true);
+				newHStext.gameObject.SetActive(true);
 			}
 			break;
 		case Gamemode.Rush:
 			if (gameManager.GameStats.RoundsSurvived > gameManager.RushHighScore)
 			{
 				gameManager.RushHighScore = gameManager.GameStats.RoundsSurvived;
-				newHStext.gameObject.SetActive(value: true);
+				newHStext.gameObject.SetActive(true);
 			}
 			break;
 		case Gamemode.Nightmare:
 			if (gameManager.GameStats.RoundsSurvived > gameManager.NightmareHighScore)
 			{
 				gameManager.NightmareHighScore = gameManager.GameStats.RoundsSurvived;
-				newHStext.gameObject.SetActive(value: true);
+				newHStext.gameObject.SetActive(true);
 			}
 			break;
 		}
@@ -144,7 +144,7 @@ public class GameOverManager : MonoBehaviour
 
 	public void GotoMenu()
 	{
-		if (!(_buttonsFade.alpha < 1f))
+		if (_buttonsFade.alpha >= 1f)
 		{
 			Singleton<SceneLoader>.Instance.LoadScene(Scenes.Menu);
 		}
@@ -152,7 +152,7 @@ public class GameOverManager : MonoBehaviour
 
 	public void GotoScoreboard()
 	{
-		if (!(_buttonsFade.alpha < 1f))
+		if (_buttonsFade.alpha >= 1f)
 		{
 			Singleton<SceneLoader>.Instance.LoadScene(Scenes.Scoreboard);
 		}
@@ -160,7 +160,7 @@ public class GameOverManager : MonoBehaviour
 
 	public void GotoGame()
 	{
-		if (!(_buttonsFade.alpha < 1f))
+		if (_buttonsFade.alpha >= 1f)
 		{
 			Singleton<SceneLoader>.Instance.LoadScene(Scenes.Game);
 		}
@@ -170,7 +170,7 @@ public class GameOverManager : MonoBehaviour
 	{
 		_gameOverTextScreen.DOFade(0f, 0.3f).SetDelay(2.2f).OnComplete(delegate
 		{
-			_statsScreenPos.gameObject.SetActive(value: true);
+			_statsScreenPos.gameObject.SetActive(true);
 			_backgroundTransform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.45f).SetDelay(0.25f).SetEase(Ease.OutCirc);
 			_statsScreenFade.DOFade(1f, 0.15f).SetDelay(0.25f);
 			_statsScreenPos.DOAnchorPosX(320f, 0.5f).SetDelay(0.25f).SetEase(Ease.OutCirc)
@@ -212,7 +212,7 @@ public class GameOverManager : MonoBehaviour
 					_lastLevel++;
 					_levelAmountText.SetText($"{_lastLevel}");
 					_levelUpTrail.Trail($"{_lastLevel}");
-					am.PlaySFX("LevelUp");
+					_audioManager.PlaySFX("LevelUp");
 					LevelUpTween();
 				});
 			}
@@ -233,7 +233,7 @@ public class GameOverManager : MonoBehaviour
 		_skippedTween = true;
 		_buttonsFade.DOFade(1f, 0.2f);
 		_buttonRect.DOAnchorPosY(40f, 0.4f).SetEase(Ease.OutCirc);
-		_levelSlider.fillAmount = (LevelManager.PlayerXP / LevelManager.XPToNextLevel);
+		_levelSlider.fillAmount = LevelManager.PlayerXP / LevelManager.XPToNextLevel;
 		SaveSystem.SaveGame();
 	}
 
