@@ -26,7 +26,7 @@ public class AddScore : MonoBehaviour
 		}
 		gameManager.ClassicSubmittedHighScore = gameManager.ClassicHighScore;
 		int score = gameManager.ClassicHighScore;
-		Scores.Add(score, score + " Rounds", 0, "", null);
+		Scores.Add(score, score + " Rounds");
 		SaveSystem.SaveGame();
 	}
 }

@@ -170,7 +170,7 @@ public class ScoreboardManager : MonoBehaviour
         }
 
         gameManager.ClassicSubmittedHighScore = gameManager.ClassicHighScore;
-        var score = (int)gameManager.ClassicHighScore;
+        var score = gameManager.ClassicHighScore;
         Scores.Add(score, $"{score} Rounds", classicID);
 
         SaveSystem.SaveGame();
@@ -189,7 +189,7 @@ public class ScoreboardManager : MonoBehaviour
         }
 
         gameManager.FunSubmittedHighScore = gameManager.FunHighScore;
-        var score = (int)gameManager.FunHighScore;
+        var score = gameManager.FunHighScore;
         Scores.Add(score, $"{score} Rounds", funID);
 
         SaveSystem.SaveGame();
@@ -208,7 +208,7 @@ public class ScoreboardManager : MonoBehaviour
         }
 
         gameManager.RushSubmittedHighScore = gameManager.RushHighScore;
-        var score = (int)gameManager.RushHighScore;
+        var score = gameManager.RushHighScore;
         Scores.Add(score, $"{score} Rounds", rushID);
 
         SaveSystem.SaveGame();
@@ -227,7 +227,7 @@ public class ScoreboardManager : MonoBehaviour
         }
 
         gameManager.NightmareSubmittedHighScore = gameManager.NightmareHighScore;
-        var score = (int)gameManager.NightmareHighScore;
+        var score = gameManager.NightmareHighScore;
         Scores.Add(score, $"{score} Rounds", nightmareID);
 
         SaveSystem.SaveGame();
