@@ -28,15 +28,15 @@ public class AudioManager : Singleton<AudioManager>
 
         //Set volume for mixers
         _settings = Singleton<Settings>.Instance;
-        _settings.GetSetting(8).OnChange += OnMasterChange;
-        _settings.GetSetting(9).OnChange += OnSFXChange;
-        _settings.GetSetting(10).OnChange += OnMusicChange;
+        _settings.GetSetting(Setting.SettingType.MasterVolume).OnChange += OnMasterChange;
+        _settings.GetSetting(Setting.SettingType.SoundVolume).OnChange += OnSFXChange;
+        _settings.GetSetting(Setting.SettingType.MusicVolume).OnChange += OnMusicChange;
     }
 
     private void Start() {
-        MasterMix.audioMixer.SetFloat("MasterVol", Mathf.Log10(_settings.GetSetting(8).FloatingPoint) * 20);
-        SoundMix.audioMixer.SetFloat("SoundVol", Mathf.Log10(_settings.GetSetting(9).FloatingPoint) * 20);
-        MusicMix.audioMixer.SetFloat("MusicVol", Mathf.Log10(_settings.GetSetting(10).FloatingPoint) * 20);
+        MasterMix.audioMixer.SetFloat("MasterVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.MasterVolume).FloatingPoint) * 20);
+        SoundMix.audioMixer.SetFloat("SoundVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.SoundVolume).FloatingPoint) * 20);
+        MusicMix.audioMixer.SetFloat("MusicVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.MusicVolume).FloatingPoint) * 20);
     }
 
     private void GenerateSounds() {
@@ -108,14 +108,14 @@ public class AudioManager : Singleton<AudioManager>
     }
 
     private void OnMasterChange(){
-        MasterMix.audioMixer.SetFloat("MasterVol", Mathf.Log10(_settings.GetSetting(8).FloatingPoint) * 20);
+        MasterMix.audioMixer.SetFloat("MasterVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.MasterVolume).FloatingPoint) * 20);
     }
 
     private void OnSFXChange(){
-        SoundMix.audioMixer.SetFloat("SoundVol", Mathf.Log10(_settings.GetSetting(9).FloatingPoint) * 20);
+        SoundMix.audioMixer.SetFloat("SoundVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.SoundVolume).FloatingPoint) * 20);
     }
 
     private void OnMusicChange(){
-        MusicMix.audioMixer.SetFloat("MusicVol", Mathf.Log10(_settings.GetSetting(10).FloatingPoint) * 20);
+        MusicMix.audioMixer.SetFloat("MusicVol", Mathf.Log10(_settings.GetSetting(Setting.SettingType.MusicVolume).FloatingPoint) * 20);
     }
 }
