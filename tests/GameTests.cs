@@ -47,7 +47,7 @@ public class GameTests
         return false;
     }
 
-    /// <summary>Job 9: rounds in Classic and Rush.</summary>
+    /// <summary>Rounds in Classic and Rush.</summary>
     [Fact]
     public void RoundsSpawnFiveTimesTheRoundOnTheMapsPathUntilGameOver()
     {
@@ -81,7 +81,7 @@ public class GameTests
         }
     }
 
-    /// <summary>Job 10: placing, and each tower acting.</summary>
+    /// <summary>Placing, and each tower acting.</summary>
     [Fact]
     public void TowersArePlacedForTheirPriceAndEachActs()
     {
@@ -134,7 +134,7 @@ public class GameTests
         game.Until(() => fan == null);
     }
 
-    /// <summary>Job 11: upgrade menu, quick upgrades and sales.</summary>
+    /// <summary>Upgrade menu, quick upgrades and sales.</summary>
     [Fact]
     public void ClickedTowerUpgradesForItsNextPriceAndSellsBack()
     {
@@ -159,7 +159,7 @@ public class GameTests
         Assert.Equal(3, Stats().TowersSold);
     }
 
-    /// <summary>Job 12: pickups and a powerup's duration.</summary>
+    /// <summary>Pickups and a powerup's duration.</summary>
     [Fact]
     public void PowerupsArePickedUpAndUsedForTheirDuration()
     {
@@ -192,7 +192,7 @@ public class GameTests
         Assert.Equal(1, Stats().PowerupsUsed);
     }
 
-    /// <summary>Job 13: party hats with skill 18.</summary>
+    /// <summary>Party hats with skill 18.</summary>
     [Fact]
     public void PartyHatsArePlacedHurtEnemiesAndBreakAfterFive()
     {
@@ -220,7 +220,7 @@ public class GameTests
         play.Until(() => hat == null);
     }
 
-    /// <summary>Job 14: skills learned in the menu, in play.</summary>
+    /// <summary>Skills learned in the menu, in play.</summary>
     [Fact]
     public void LearnedSkillsActInPlay()
     {
@@ -255,7 +255,7 @@ public class GameTests
         Assert.Equal(money, player.money);
     }
 
-    /// <summary>Job 14: Sloppy Thief (0) spares some table hits, Lethal Pistol (11) doubles some hits; both mastered.</summary>
+    /// <summary>Sloppy Thief (0) spares some table hits, Lethal Pistol (11) doubles some hits; both mastered.</summary>
     [Fact]
     public void DodgeSparesSomeTableHitsAndCritsDoubleSomeHits()
     {
@@ -280,7 +280,7 @@ public class GameTests
         Assert.InRange(kills, 1, 299);
     }
 
-    /// <summary>Job 15: pause and speed.</summary>
+    /// <summary>Pause and speed.</summary>
     [Fact]
     public void EscapePausesAndResumesAtTheChosenSpeed()
     {

@@ -30,7 +30,7 @@ public class MenuTests
 
     private static EnemyStats Custom(string enemy) => EnemyDataHolder.Instance.CustomData.Single(kv => kv.Key.Name == enemy).Value;
 
-    /// <summary>Job 1: the warning opens on each start until DontShowAgain; then starts go straight to the Menu.</summary>
+    /// <summary>The warning opens on each start until DontShowAgain; then starts go straight to the Menu.</summary>
     [Fact]
     public void WarningShowsUntilDontShowAgain()
     {
@@ -47,7 +47,7 @@ public class MenuTests
         Assert.Contains("alpha 0", play.Run("show UICurtains"));
     }
 
-    /// <summary>Job 2: owned maps open the modes and set the map, owned modes start the game, locked ones play Error;
+    /// <summary>Owned maps open the modes and set the map, owned modes start the game, locked ones play Error;
     /// custom night stats are not played outside Custom.</summary>
     [Fact]
     public void OwnedMapsAndModesStartTheGameLockedOnesPlayError()
@@ -77,7 +77,7 @@ public class MenuTests
         Assert.All(enemies.Enemies, e => Assert.Equal(e.BaseData.Stats.Health, Build.Get<int>(e, "_health")));
     }
 
-    /// <summary>Job 3: buying takes the price, marks the item and unlocks its map and tower; too few coins play Error.</summary>
+    /// <summary>Buying takes the price, marks the item and unlocks its map and tower; too few coins play Error.</summary>
     [Fact]
     public void ShopBuysWhatTheFazCoinsPayForAndUnlocksIt()
     {
@@ -105,7 +105,7 @@ public class MenuTests
         Assert.Contains("sound: BuyTower", play.Run("key Alpha4"));
     }
 
-    /// <summary>Job 4: left click learns, right click refunds, the next tier opens, colours and text follow.</summary>
+    /// <summary>Left click learns, right click refunds, the next tier opens, colours and text follow.</summary>
     [Fact]
     public void SkillTreeLearnsUnlearnsAndOpensTheNextTier()
     {
@@ -131,7 +131,7 @@ public class MenuTests
         Assert.Contains("Come back with 20 HP once.", Text("SkillMenuManager._skillDescText"));
     }
 
-    /// <summary>Jobs 4 and 10 on a mobile platform: a skill click selects and Learn/Forget act; a bought tower has the cancel button.</summary>
+    /// <summary>On a mobile platform, a skill click selects and Learn/Forget act; a bought tower has the cancel button.</summary>
     [Fact]
     public void OnAMobilePlatformClicksSelectAndButtonsAct()
     {
@@ -153,7 +153,7 @@ public class MenuTests
         Assert.Contains("no object named 'Cupcake (Clone)'", play.Run("show Cupcake (Clone)"));
     }
 
-    /// <summary>Job 5: selecting fills the fields, edits reach CustomData, reset and save; the next start's Custom game uses them.</summary>
+    /// <summary>Selecting fills the fields, edits reach CustomData, reset and save; the next start's Custom game uses them.</summary>
     [Fact]
     public void CustomNightStatsAreSavedAndPlayedInACustomGame()
     {
@@ -188,7 +188,7 @@ public class MenuTests
         Assert.All(enemies.Enemies, e => Assert.Equal(("Foxy", 9), (e.BaseData.Name, Build.Get<int>(e, "_health"))));
     }
 
-    /// <summary>Job 5: a custom round before every enemy's starting round leaves no enemy out.</summary>
+    /// <summary>A custom round before every enemy's starting round leaves no enemy out.</summary>
     [Fact]
     public void CustomRoundBeforeEveryStartingRoundSpawnsNoEnemy()
     {
@@ -200,7 +200,7 @@ public class MenuTests
         Assert.Contains("Enemy (Clone): inactive", play.Run("show Enemy (Clone)"));
     }
 
-    /// <summary>Job 6: the home screen shows each mode's high score, the level and XP bar, and the FazCoins.</summary>
+    /// <summary>The home screen shows each mode's high score, the level and XP bar, and the FazCoins.</summary>
     [Fact]
     public void MenuShowsHighScoresLevelAndFazCoins()
     {
@@ -217,7 +217,7 @@ public class MenuTests
         Assert.Equal("1234", Text("FazCoins"));
     }
 
-    /// <summary>Job 7: volumes reach the mixer in dB, the scanlines toggle, and the sources act on PlaySFX and music calls.</summary>
+    /// <summary>Volumes reach the mixer in dB, the scanlines toggle, and the sources act on PlaySFX and music calls.</summary>
     [Fact]
     public void SettingsReachTheMixerAndAudioActsOnItsSources()
     {
@@ -246,7 +246,7 @@ public class MenuTests
         Assert.Contains("playing False", play.Run("call AudioManager.StopMusic GameMusic", "show Music"));
     }
 
-    /// <summary>Job 8: tabs, descriptions on hover, ticker and star loops, the warning's pulse, the RegHub heart.</summary>
+    /// <summary>Tabs, descriptions on hover, ticker and star loops, the warning's pulse, the RegHub heart.</summary>
     [Fact]
     public void MenuEffectsAnimateAndReactToThePointer()
     {
